@@ -6,6 +6,12 @@ namespace Launcher
 {
     public class App : Application
     {
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run();
+        }
+
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
