@@ -5,7 +5,10 @@ namespace Launcher
     /// </summary>
     public static class PathStorage
     {
-        public static string RemotePath => "https://www.examplegame.example";
+        /// <summary>
+        /// The environment variable LAUNCHER_REMOTE_PATH, when set, points the launcher at another server.
+        /// </summary>
+        public static string RemotePath => System.Environment.GetEnvironmentVariable("LAUNCHER_REMOTE_PATH") ?? "https://www.examplegame.example";
         public static string GameFiles => "GameFiles";
         public static string Temp => "_download";
         public static string ClientExe => "Client_Win32.exe";
