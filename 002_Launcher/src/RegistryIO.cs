@@ -7,7 +7,7 @@ namespace Launcher
         /// Registry.GetValue returns null when the key itself is missing, which is why each read
         /// ends in a ?? fallback.
         /// </summary>
-        private const string registryLocation = "HKEY_CURRENT_USER\\Software\\RaldaRel\\4Eternity\\Settings";
+        private const string registryLocation = PathStorage.RegistryPath;
 
         internal const string screenX = "ScreenX";
         internal const string screenY = "ScreenY";
@@ -155,9 +155,9 @@ namespace Launcher
             {
                 return 1000;
             }
-            // Dots become commas before a culture-dependent parse, so the result depends on the
-            // current culture's decimal separator.
-            if (double.TryParse(version.ToString()?.Replace(".", ",") ?? "1", out double x))
+            // SaveDrawDistance writes a dot as the decimal separator, so the text is read back with
+            // the invariant culture, whatever the current culture is.
+            if (double.TryParse(version.ToString() ?? "1", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double x))
             {
                 return x *1000;
             }
