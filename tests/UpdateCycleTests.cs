@@ -82,6 +82,18 @@ namespace Launcher.Tests
         }
 
         [Fact]
+        public void FreshInstallWithoutLatestVersionIsNotReady()
+        {
+            Serve(1, "Online");
+
+            LauncherHandler.Start();
+
+            Assert.Equal("Unable to read the latest version. Please contact the support.", messages.Last());
+            Assert.Equal("0.0.0", RegistryIO.GetLocalVersion());
+            Assert.Equal(0, gameReadyCount);
+        }
+
+        [Fact]
         public void UpdateDownloadsOnlyMissingPatches()
         {
             RegistryIO.SetLocalVersion("1.0.1");

@@ -75,7 +75,7 @@ namespace Launcher
             if(version == null)
             {
                 OnStatusUpdate?.Invoke("Unable to read the latest version. Please contact the support.");
-                return;
+                throw new InvalidOperationException("Unable to read the latest full version.");
             }
 
             Downloader.DownloadVersions(new List<Version> { version }, isFreshInstall: true);
