@@ -1,5 +1,5 @@
 using System.Globalization;
-using System.Windows;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
@@ -47,7 +47,7 @@ namespace Launcher.Tests
             RegistryIO.CheckForFirstStartUp();
 
             RegistryIO registry = new();
-            Assert.Equal([(int)SystemParameters.PrimaryScreenWidth, (int)SystemParameters.PrimaryScreenHeight], registry.GetResolution());
+            Assert.Equal([Screen.PrimaryScreen!.Bounds.Width, Screen.PrimaryScreen.Bounds.Height], registry.GetResolution());
             Assert.True(registry.IsWindowMode());
             Assert.Equal([2, 2, 2, 6], registry.GetQualitySettings());
             Assert.Equal([true, true, true], registry.IsSoundActivated());

@@ -64,10 +64,10 @@ namespace Launcher
             // from two sources.
             if (userResolution[0] == 0 || userResolution[1] == 0)
             {
-                // PrimaryScreenWidth is in device-independent units, so on a scaled display this
-                // can differ from the pixel modes listed by ScreenResolutions.
-                userResolution[0] = (int)System.Windows.SystemParameters.PrimaryScreenWidth;
-                userResolution[1] = (int)System.Windows.SystemParameters.PrimaryScreenHeight;
+                // The screen bounds are in pixels, as the modes listed by ScreenResolutions are, also
+                // on a scaled display.
+                userResolution[0] = System.Windows.Forms.Screen.PrimaryScreen!.Bounds.Width;
+                userResolution[1] = System.Windows.Forms.Screen.PrimaryScreen!.Bounds.Height;
                 Microsoft.Win32.Registry.SetValue(registryLocation, screenX, userResolution[0], Microsoft.Win32.RegistryValueKind.DWord);
                 Microsoft.Win32.Registry.SetValue(registryLocation, screenY, userResolution[1], Microsoft.Win32.RegistryValueKind.DWord);
             }
