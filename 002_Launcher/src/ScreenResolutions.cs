@@ -81,6 +81,7 @@ namespace Launcher
         internal static System.Collections.Generic.List<ScreenResolutions> GetScreenResolutions()
         {
             DEVMODE vDevMode = new DEVMODE();
+            vDevMode.dmSize = (short)Marshal.SizeOf(typeof(DEVMODE));
             int i = 0;
             System.Collections.Generic.List<ScreenResolutions> resolutions = new System.Collections.Generic.List<ScreenResolutions>();
 
