@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace Updater;
@@ -20,9 +21,13 @@ public partial class MainWindow : Window
         InitializeComponent();
         Show();
 
-        TerminateProcess();
-        
-        DownloadAndRunLauncher();
+        // Off the UI thread, so the shown window renders while the launcher is replaced.
+        Task.Run(() =>
+        {
+            TerminateProcess();
+
+            DownloadAndRunLauncher();
+        });
     }
     
     private static void TerminateProcess()
@@ -68,7 +73,7 @@ public partial class MainWindow : Window
         }
         finally
         {
-            Close();
+            Dispatcher.Invoke(Close);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Launcher
         {
             try
             {
-                HttpClient http = new HttpClient();
+                using HttpClient http = new HttpClient();
                 // The body is split on '-': the first part is the state, the second an optional
                 // until-time for maintenance, e.g. "Maintenance-18:00".
                 statusMessage = http.GetStringAsync(PathStorage.RemotePath + @"/api/launcher/status.php").GetAwaiter().GetResult().Split('-');
