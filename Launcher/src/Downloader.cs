@@ -13,9 +13,9 @@ namespace Launcher
 {
     public class Downloader
     {
-        public readonly struct DownloadProgress(long totalSizeDownload, long totalSizeRemote, double downloadSpeed)
+        public readonly struct DownloadProgress(long totalSizeDownloaded, long totalSizeRemote, double downloadSpeed)
         {
-            public long TotalSizeDownloaded { get; } = totalSizeDownload;
+            public long TotalSizeDownloaded { get; } = totalSizeDownloaded;
             public long TotalSizeRemote { get; } = totalSizeRemote;
             public double DownloadSpeed { get; } = downloadSpeed;
         }

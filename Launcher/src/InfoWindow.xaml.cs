@@ -6,7 +6,7 @@ namespace Launcher
 {
     public partial class InfoWindow : Window
     {
-        internal bool reset = false;
+        internal bool confirmed = false;
 
         public InfoWindow(string title, string message)
         {
@@ -18,7 +18,7 @@ namespace Launcher
 
         private void btnConfirm_Click(object sender, RoutedEventArgs e)
         {
-            reset = true;
+            confirmed = true;
             Close();
         }
 

@@ -374,7 +374,7 @@ namespace Launcher
             confirmationBox.ShowDialog();
             // The wipe runs only if the user confirmed and the server was online at the last ready
             // check.
-            if (confirmationBox.reset && isServerOnline)
+            if (confirmationBox.confirmed && isServerOnline)
             {
                 // Play and Repair are disabled before deleting, so neither can be pressed while
                 // files vanish.

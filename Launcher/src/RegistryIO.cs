@@ -150,14 +150,14 @@ namespace Launcher
         /// </summary>
         internal double GetDrawDistance()
         {
-            object version = Microsoft.Win32.Registry.GetValue(registryLocation, drawDistance, 1);
-            if (version == null)
+            object? storedDistance = Microsoft.Win32.Registry.GetValue(registryLocation, drawDistance, 1);
+            if (storedDistance == null)
             {
                 return 1000;
             }
             // SaveDrawDistance writes a dot as the decimal separator, so the text is read back with
             // the invariant culture, whatever the current culture is.
-            if (double.TryParse(version.ToString() ?? "1", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double x))
+            if (double.TryParse(storedDistance.ToString() ?? "1", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double x))
             {
                 return x *1000;
             }
@@ -192,18 +192,18 @@ namespace Launcher
             Microsoft.Win32.Registry.SetValue(registryLocation, qualityTexture, quality[2], Microsoft.Win32.RegistryValueKind.DWord);
             Microsoft.Win32.Registry.SetValue(registryLocation, qualitySfx, quality[3], Microsoft.Win32.RegistryValueKind.DWord);
         }
-        internal void SaveSoundActivation(bool[] soundActivasionState)
+        internal void SaveSoundActivation(bool[] soundActivationState)
         {
-            int[] pairs = new int[3];
+            int[] soundSettings = new int[3];
 
-            for (int i = 0; i < soundActivasionState.Length; i++)
+            for (int i = 0; i < soundActivationState.Length; i++)
             {
-                pairs[i] = soundActivasionState[i] ? 1 : 0;
+                soundSettings[i] = soundActivationState[i] ? 1 : 0;
             }
 
-            Microsoft.Win32.Registry.SetValue(registryLocation, soundOverall, pairs[0], Microsoft.Win32.RegistryValueKind.DWord);
-            Microsoft.Win32.Registry.SetValue(registryLocation, soundMusic, pairs[1], Microsoft.Win32.RegistryValueKind.DWord);
-            Microsoft.Win32.Registry.SetValue(registryLocation, soundSounds, pairs[2], Microsoft.Win32.RegistryValueKind.DWord);
+            Microsoft.Win32.Registry.SetValue(registryLocation, soundOverall, soundSettings[0], Microsoft.Win32.RegistryValueKind.DWord);
+            Microsoft.Win32.Registry.SetValue(registryLocation, soundMusic, soundSettings[1], Microsoft.Win32.RegistryValueKind.DWord);
+            Microsoft.Win32.Registry.SetValue(registryLocation, soundSounds, soundSettings[2], Microsoft.Win32.RegistryValueKind.DWord);
         }
 
         internal void SaveSoundVolumes(int[] volumes)
@@ -238,13 +238,12 @@ namespace Launcher
             Microsoft.Win32.Registry.SetValue(registryLocation, version, newVersion, Microsoft.Win32.RegistryValueKind.String);
         }
         /// <summary>
-        /// Checks the value, not the key: true when either the value exists or the Settings key is
-        /// missing but GetValue would still return the default... only a null result (key missing)
-        /// gives false.
+        /// True when the Settings key exists, also when the value is missing under it, since
+        /// GetValue then returns the default; only a missing key gives null and so false.
         /// </summary>
-        static private bool KeyExists(string key)
+        static private bool KeyExists(string valueName)
         {
-            if (Microsoft.Win32.Registry.GetValue(registryLocation, key, 0)!=null)
+            if (Microsoft.Win32.Registry.GetValue(registryLocation, valueName, 0)!=null)
             {
                 return true;
             }

@@ -79,14 +79,14 @@ namespace Launcher
             cbTextureQuality.SelectedItem = cbTextureQuality.Items[quality[2]];
             // Effects are listed High to Low and stored as 6, 3, 1; any other stored value falls
             // back to index 0, High.
-            int tempEffectIndex = 0;
+            int effectIndex = 0;
             switch (quality[3])
             {
-                case 6: tempEffectIndex = 0; break;
-                case 3: tempEffectIndex = 1; break;
-                case 1: tempEffectIndex = 2; break;
+                case 6: effectIndex = 0; break;
+                case 3: effectIndex = 1; break;
+                case 1: effectIndex = 2; break;
             }
-            cbEffectQuality.SelectedItem = cbEffectQuality.Items[tempEffectIndex];
+            cbEffectQuality.SelectedItem = cbEffectQuality.Items[effectIndex];
         }
         private void DisplayActivatedSound(bool[] isSoundActivated)
         {
@@ -117,9 +117,9 @@ namespace Launcher
         private void SaveResolution()
         {
             // Reads the combo text as "WIDTHxHEIGHT"; an empty selection makes int.Parse throw.
-            string[] tempResulution = cbResolution.Text.Split("x");
-            resolution[0] = int.Parse(tempResulution[0]);
-            resolution[1] = int.Parse(tempResulution[1]);
+            string[] resolutionParts = cbResolution.Text.Split("x");
+            resolution[0] = int.Parse(resolutionParts[0]);
+            resolution[1] = int.Parse(resolutionParts[1]);
             registry.SaveResolution(resolution);
         }
         private void SaveWindowMode()
