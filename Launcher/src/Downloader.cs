@@ -5,9 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json;
-using SharpCompress.Archives;
-using SharpCompress.Archives.Zip;
-using SharpCompress.Common;
 
 namespace Launcher
 {
@@ -148,7 +145,7 @@ namespace Launcher
                 response.EnsureSuccessStatusCode();
 
                 using Stream stream = response.Content.ReadAsStreamAsync().Result;
-                using FileStream fileStream = new(destination, FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
+                using FileStream fileStream = new(destination, FileMode.Create, FileAccess.Write, FileShare.None);
 
                 byte[] buffer = new byte[8192];
                 int bytesRead;

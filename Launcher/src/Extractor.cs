@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using SharpCompress.Archives;
-using SharpCompress.Archives.Zip;
 using SharpCompress.Common;
 
 namespace Launcher

@@ -41,15 +41,15 @@ namespace Launcher
         private void EventSubscriptions()
         {
             // Subscribe to the event
-            ServerStatus.OnServerStatusUpdate += GotServerStatus!;
+            ServerStatus.OnServerStatusUpdate += GotServerStatus;
             // Subscriptions must be in place before LauncherHandler.Start runs, or early status
             // messages are lost.
-            LauncherHandler.OnStatusUpdate += UpdateStatus!;
-            Downloader.OnDownload += DownloadProgress!;
-            LauncherHandler.OnGameReady += GameReady!;
-            Extractor.OnExtract += UpdateStatus!;
-            Downloader.OnDownloadChange += UpdateStatus!;
-            Downloader.OnDownloadError += UpdateStatus!;
+            LauncherHandler.OnStatusUpdate += UpdateStatus;
+            Downloader.OnDownload += DownloadProgress;
+            LauncherHandler.OnGameReady += GameReady;
+            Extractor.OnExtract += UpdateStatus;
+            Downloader.OnDownloadChange += UpdateStatus;
+            Downloader.OnDownloadError += UpdateStatus;
         }
 
         //! Methods for handling incoming event messages.
@@ -110,7 +110,7 @@ namespace Launcher
                     // Multiplying by 2^-20 turns bytes into MiB, e.g. 1048576 bytes per second
                     // shows as 1.0 MB/s.
                     speedValue.Content = string.Format("{0,0:N1} MB/s ({1,0:N1} MB / {2,0:N1} MB)", downloadProgress.DownloadSpeed * Math.Pow(2, -20), downloadProgress.TotalSizeDownloaded * Math.Pow(2, -20), downloadProgress.TotalSizeRemote * Math.Pow(2, -20));
-                    timeValue.Content = string.Format($"Time Remaining: {minutes,0:00}:{seconds,0:00}");
+                    timeValue.Content = $"Time Remaining: {minutes:00}:{seconds:00}";
                 }
             });
         }
@@ -237,7 +237,6 @@ namespace Launcher
             btnWebsite.Opacity = 1;
             btnYoutube.Opacity = 1;
             btnDiscord.Opacity = 1;
-            btnSettings.Opacity = 1;
             btnSettings.Opacity = 1;
             btnMinimize.Opacity = 1;
             btnClose.Opacity = 1;

@@ -175,7 +175,7 @@ namespace Launcher
         internal void SaveWindowMode(bool isWindowMode)
         {
             string status;
-            if (isWindowMode==true)
+            if (isWindowMode)
             {
                 status = "TRUE";
             }

@@ -15,7 +15,7 @@ namespace Launcher
         /// Field order and sizes must match the native DEVMODE layout, because the struct is passed
         /// by reference to EnumDisplaySettings.
         /// </summary>
-        [StructLayout(LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
         public struct DEVMODE
         {
             private const int CCHDEVICENAME = 32;
@@ -64,8 +64,8 @@ namespace Launcher
         private const int ENUM_CURRENT_SETTINGS = -1;
         private const int ENUM_REGISTRY_SETTINGS = -2;
 
-        [System.Runtime.InteropServices.DllImport("user32.dll")]
-        public static extern bool EnumDisplaySettings(string deviceName, int modeNum, ref DEVMODE devMode);
+        [DllImport("user32.dll")]
+        public static extern bool EnumDisplaySettings(string? deviceName, int modeNum, ref DEVMODE devMode);
 
         internal ScreenResolutions(int x, int y)
         {

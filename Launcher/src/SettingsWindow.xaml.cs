@@ -57,9 +57,7 @@ namespace Launcher
             resolutions = resolutions.OrderBy(o => o.ScreenX).ToList();
             foreach (ScreenResolutions res in resolutions)
             {
-                int tempX = res.ScreenX;
-                int tempY = res.ScreenY;
-                cbResolution.Items.Add(tempX.ToString() + "x" + tempY.ToString());
+                cbResolution.Items.Add(res.ScreenX.ToString() + "x" + res.ScreenY.ToString());
             }
             // Selection matches by text, so a stored size missing from the enumerated list leaves
             // nothing selected.

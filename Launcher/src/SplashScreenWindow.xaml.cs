@@ -8,7 +8,7 @@ namespace Launcher
         public SplashScreenWindow()
         {
             InitializeComponent();
-            FadeOut();
+            _ = FadeOut();
         }
 
         /// <summary>
